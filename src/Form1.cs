@@ -106,6 +106,7 @@ namespace ethdataaktar {
         lof.WriteLine( satir );
         lof.Close();
         Application.Exit();
+        return;
       }
       transferhata = 0;
       tusaktif = 1;
