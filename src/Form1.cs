@@ -398,7 +398,7 @@ namespace ethdataaktar {
 
             data[datau] = bytes[( i + 12 )]; datau++;// 000
             data[datau] = bytes[( i + 13 )]; datau++;
-            data[datau] = bytes[( i + 12 )]; datau++;
+            data[datau] = bytes[( i + 14 )]; datau++;
 
 
             data[datau] = bytes[( i + 15 )]; datau++;// 00
@@ -409,10 +409,6 @@ namespace ethdataaktar {
           }
           else if( bytes[0] == 49 ) {
             datasayisi++;
-            // The block index stops at 10, so every later request repeats index 10.
-            if( datasayisi > 10 ) {
-              datasayisi = 10;
-            }
 
             timer1.Enabled = true;
             transferhata = 0;
@@ -463,10 +459,10 @@ namespace ethdataaktar {
                     // Records whose day, month, year and hour are all zero are skipped.
                     if( y != 0 || a != 0 || g != 0 || s != 0 ) {
                       sayi = "00000";
-                      // Bytes 6–10 form a 40-bit big-endian sequence number; the long literal
-                      // keeps the product from overflowing int. For example, bytes 0,0,0,1,2 give
+                      // Bytes 6–10 form a 40-bit big-endian sequence number; the long literals
+                      // keep the products from overflowing int. For example, bytes 0,0,0,1,2 give
                       // 258.
-                      sira = Convert.ToInt64( t * 4294967296 + b * 16777216 + n * 65536 + m * 256 + k );
+                      sira = Convert.ToInt64( t * 4294967296 + b * 16777216L + n * 65536 + m * 256 + k );
 
                       // The hidden box, "10" by default, keeps only the last N digits and
                       // zero-pads to N. For example, 258 becomes "0000000258". Any other text
@@ -616,11 +612,10 @@ namespace ethdataaktar {
                       tzm = Convert.ToString( kbd );
 
                       string tzm1, tzm2;
-                      // With a 10-digit sequence and a one-digit terminal id, the year starts at
-                      // index 17 and the month at 22, so the backup file is named "MM-YYYY". A
-                      // longer id or another digit count moves these positions.
-                      tzm1 = tzm.Substring( 22, 2 );
-                      tzm2 = tzm.Substring( 17, 4 );
+                      // Every line ends in "YYYY/MM/DD,HH:MM:00", so the month and year are
+                      // taken from the end and the backup file is named "MM-YYYY".
+                      tzm1 = tzm.Substring( tzm.Length - 14, 2 );
+                      tzm2 = tzm.Substring( tzm.Length - 19, 4 );
                       tzm = tzm1 + "-" + tzm2;
                       sty.Close();
                       num = tzm;
@@ -658,8 +653,8 @@ namespace ethdataaktar {
                         bir = sm.ReadLine();
                         tzm = Convert.ToString( bir );
 
-                        tzm1 = tzm.Substring( 22, 2 );
-                        tzm2 = tzm.Substring( 17, 4 );
+                        tzm1 = tzm.Substring( tzm.Length - 14, 2 );
+                        tzm2 = tzm.Substring( tzm.Length - 19, 4 );
                         tzm = tzm1 + "-" + tzm2;
                         num = tzm;
 
