@@ -138,7 +138,7 @@ namespace ethdataaktar {
       opt = directorym + "pt601tr.ini";
 
 
-      if( File.Exists( opt ) ) {
+      if( File.Exists( opt ) && File.ReadAllText( opt ).Trim() != "" ) {
         StreamReader sd = new StreamReader( opt );
         int nn = 0;
         int say = 1;
@@ -175,6 +175,7 @@ namespace ethdataaktar {
           }
           say++;
         }
+        sd.Close();
 
         if( kayityolum.Substring( kayityolum.Length - 1, 1 ) != "\\" ) {
           kayityolum = kayityolum + "\\";

@@ -111,6 +111,13 @@ namespace ethdataaktar.tests {
 
     [Fact]
     public void Start_without_settings_logs_it_and_creates_them() {
+      // Empty settings, as an earlier start creates them, count as none.
+      File.WriteAllText( FilePath( "pt601tr.ini" ), "" );
+      new Form1().Show();
+
+      Assert.Equal( "pt601tr.ini dosyası bulunamadı", File.ReadAllText( FilePath( "hata.txt" ) ).Trim() );
+
+      File.Delete( FilePath( "pt601tr.ini" ) );
       new Form1().Show();
 
       Assert.Equal( "pt601tr.ini dosyası bulunamadı", File.ReadAllText( FilePath( "hata.txt" ) ).Trim() );
