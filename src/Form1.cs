@@ -197,7 +197,7 @@ namespace ethdataaktar {
 
     /// <summary>
     /// Sends the frame chosen by dd and reads one reply. Case 4 reads into bytes1, and case 5 only
-    /// sends. Errors are swallowed, leaving the earlier reply in place.
+    /// sends. Errors are swallowed: case 1 then leaves a blank reply, and the others the earlier one.
     /// </summary>
     private void no( int dd ) {
       if( dd == 1 ) {
@@ -208,11 +208,19 @@ namespace ethdataaktar {
           stream.Write( sendBytes, 0, sendBytes.Length );
           space = new string( ' ', tcpClient[nbag].ReceiveBufferSize );
           bytes = Encoding.ASCII.GetBytes( space );
-          // The buffer is filled with spaces before the single Read, so bytes that did not arrive
-          // read as 32. The parser treats 32 as the end of the data.
-          stream.Read( bytes, 0, tcpClient[nbag].ReceiveBufferSize );
+          // The buffer is filled with spaces before reading, so bytes that did not arrive read as
+          // 32. The parser treats 32 as the end of the data.
+          int n = stream.Read( bytes, 0, tcpClient[nbag].ReceiveBufferSize ), r = 1, got = n;
+          // A block reply can arrive in pieces, so it is read on, record by record from offset r,
+          // until the parser's end is in: a space or a whole '@' trailer at a record start, or r
+          // at 513 for status 49, whose 32 records end there, or past 513, the parser's last start.
+          while( sendBytes[0] == 7 && ( bytes[0] == 49 || bytes[0] == 50 ) && got > 0 && r < ( bytes[0] == 49 ? 513 : 514 ) ) {
+            if( r + 16 <= n && bytes[r] != 32 && bytes[r] != 64 ) { r += 16; }
+            else if( r < n && bytes[r] == 32 || r + 2 < n && bytes[r] == 64 ) { break; }
+            else { got = stream.Read( bytes, n, bytes.Length - n ); n += got; }
+          }
         }
-        catch { }
+        catch { bytes = new byte[] { 32 }; }
       }
       if( dd == 2 ) {
         try {

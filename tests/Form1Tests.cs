@@ -70,9 +70,10 @@ namespace ethdataaktar.tests {
     }
 
     /// <summary>
-    /// A terminal that answers each request with reply(command) and keeps the commands it got.
+    /// A terminal that answers each request with reply(command), sent in two pieces, and keeps the
+    /// commands it got. It takes one connection and resets it after the given number of answers.
     /// </summary>
-    private List<byte> Faulty( string address, Func<byte, byte[]> reply ) {
+    private List<byte> Faulty( string address, Func<byte, byte[]> reply, int answers = int.MaxValue ) {
       List<byte> commands = new List<byte>();
       TcpListener listener = new TcpListener( IPAddress.Parse( address ), 9747 );
       listener.Start();
@@ -80,12 +81,16 @@ namespace ethdataaktar.tests {
       new Thread( () => {
         try {
           using( TcpClient client = listener.AcceptTcpClient() ) {
+            listener.Stop();
+            client.LingerState = new LingerOption( true, 0 );
             NetworkStream stream = client.GetStream();
             byte[] request = new byte[9];
-            while( stream.Read( request, 0, 9 ) == 9 ) {
+            while( commands.Count < answers && stream.Read( request, 0, 9 ) == 9 ) {
               lock( commands ) { commands.Add( request[0] ); }
               byte[] answer = reply( request[0] );
-              stream.Write( answer, 0, answer.Length );
+              stream.Write( answer, 0, answer.Length / 2 );
+              Thread.Sleep( 50 );
+              stream.Write( answer, answer.Length / 2, answer.Length - answer.Length / 2 );
             }
           }
         }
@@ -142,38 +147,46 @@ namespace ethdataaktar.tests {
       }
       Terminal first = Terminal( "127.0.0.11", many );
       Terminal second = Terminal( "127.0.0.12", new List<byte[]> { Record( 2, 6, 5, 2000 ) } );
-      Form1 form = Start( "127.0.0.11 12", "127.0.0.12 2", "127.0.0.13 3" );
+      // Replies that come in pieces.
+      byte[] record = Record( 5, 6, 30, 4000 );
+      List<byte> third = Faulty( "127.0.0.13", c => c == 7 ? LastBlock( record, record.Sum( b => b ), 16 ) : new byte[] { 49 } );
+      Form1 form = Start( "127.0.0.11 12", "127.0.0.12 2", "127.0.0.13 4", "127.0.0.14 3" );
 
       Download( form );
 
       string[] saved = File.ReadAllLines( FilePath( "kayit/datalar.txt" ) );
-      Assert.Equal( 401, saved.Length );
+      Assert.Equal( 402, saved.Length );
       Assert.Equal( "000,0000012345,12,2026/05/03,08:15:00", saved[0] );
       Assert.Equal( "000,3355443201,12,2026/05/04,08:00:00", saved[1] );
       Assert.Equal( "000,0000001399,12,2026/06/08,08:39:00", saved[399] );
       Assert.Equal( "000,0000002000,2,2026/06/02,08:05:00", saved[400] );
-      Assert.Equal( new[] { "05-2026.txt:200", "06-2026.txt:201" },
+      Assert.Equal( "000,0000004000,4,2026/06/05,08:30:00", saved[401] );
+      Assert.Equal( new[] { "05-2026.txt:200", "06-2026.txt:202" },
         Directory.GetFiles( FilePath( "yedek" ) ).OrderBy( f => f ).Select( f => Path.GetFileName( f ) + ":" + File.ReadAllLines( f ).Length ) );
       Assert.Empty( first.Records );
       Assert.Empty( second.Records );
+      Assert.Equal( new byte[] { 7, 8 }, third );
       Assert.False( File.Exists( FilePath( "gecici.txt" ) ) );
       Assert.Equal( new object[] { "TERMİNAL ID 12 data transferi tamamlandı...", "TERMİNAL ID 2 data transferi tamamlandı...",
-        "terminal ID 3 bağlantı kurulamıyor..." }, Messages( form ).Cast<object>() );
+        "TERMİNAL ID 4 data transferi tamamlandı...", "terminal ID 3 bağlantı kurulamıyor..." }, Messages( form ).Cast<object>() );
     }
 
     [Fact]
-    public void Download_drops_a_terminal_whose_trailer_does_not_match() {
+    public void Download_drops_a_terminal_whose_trailer_does_not_match_or_that_is_lost() {
       byte[] record = Record( 3, 5, 15, 12345 );
       int sum = record.Sum( b => b );
       List<byte> badSum = Faulty( "127.0.0.21", c => LastBlock( record, sum + 1, 16 ) );
       List<byte> badLength = Faulty( "127.0.0.22", c => LastBlock( record, sum, 32 ) );
-      Form1 form = Start( "127.0.0.21 1", "127.0.0.22 2" );
+      // Lost after its first block, before the program asks for the next one.
+      List<byte> lost = Faulty( "127.0.0.23", c => new byte[] { 49 }.Concat( Enumerable.Repeat( record, 32 ).SelectMany( r => r ) ).ToArray(), 1 );
+      Form1 form = Start( "127.0.0.21 1", "127.0.0.22 2", "127.0.0.23 3" );
 
       Download( form );
 
       Assert.Equal( "TRANSFER TAMAMLANDI...", form.Controls["label1"].Text );
       Assert.Equal( new byte[] { 7 }, badSum );
       Assert.Equal( new byte[] { 7 }, badLength );
+      Assert.Equal( new byte[] { 7 }, lost );
       Assert.False( File.Exists( FilePath( "kayit/datalar.txt" ) ) );
       Assert.Empty( Messages( form ) );
     }
