@@ -338,6 +338,8 @@ namespace ethdataaktar {
           tcpClient[nbag].ReceiveBufferSize = 516;
         }
         catch {
+          tcpClient[nbag].Close();
+          tcpClient[nbag] = null;
           listBox2.Items.Add( "terminal ID " + terminalid + " bağlantı kurulamıyor..." );
           timer1.Enabled = true;
           return;
