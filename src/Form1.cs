@@ -199,7 +199,7 @@ namespace ethdataaktar {
     /// Sends the frame chosen by dd and reads one reply. Case 4 reads into bytes1, and case 5 only
     /// sends. Errors are swallowed: case 1 then leaves a blank reply, and the others the earlier one.
     /// </summary>
-    private void no( int dd ) {
+    private void gonder( int dd ) {
       if( dd == 1 ) {
         try {
           NetworkStream stream = tcpClient[nbag].GetStream();
@@ -363,7 +363,7 @@ namespace ethdataaktar {
       ethtx9[6] = 00;
       ethtx9[8] = 9;
       ethtx9[7] = Convert.ToByte( ( ethtx9[0] + ethtx9[1] + ethtx9[2] + ethtx9[3] + ethtx9[4] + ethtx9[5] + ethtx9[6] ) % 256 );
-      no( 1 );
+      gonder( 1 );
 
       // 49 means more blocks follow and asks for the next one on the next tick. 50 means the last
       // block, which is then checked and saved. Any other status drops this terminal.
@@ -569,7 +569,7 @@ namespace ethdataaktar {
                     ethtx9[6] = 00;
                     ethtx9[8] = 9;
                     ethtx9[7] = Convert.ToByte( ( ethtx9[0] + ethtx9[1] + ethtx9[2] + ethtx9[3] + ethtx9[4] + ethtx9[5] + ethtx9[6] ) % 256 );
-                    no( 1 );
+                    gonder( 1 );
                     if( bytes[0] != 49 ) {
                       listBox2.Items.Add( "terminal ID " + terminalid + " silmede hata oluştu geçici.txt kontrol ediniz..." );
                       bitir = true;
