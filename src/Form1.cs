@@ -459,7 +459,7 @@ namespace ethdataaktar {
                   while( i < datau ) {
                     byte y, a, g, s, ss, dd, t, b, n, m, k, v, rr;
                     byte cc, x, z;
-                    y = data[i];         a = data[i + 1];      g = data[i + 2];      s = data[i + 3];      ss = data[i + 4];
+                    g = data[i];         a = data[i + 1];      y = data[i + 2];      s = data[i + 3];      ss = data[i + 4];
                     dd = data[i + 5];    t = data[i + 6];      b = data[i + 7];      n = data[i + 8];      m = data[i + 9];
                     k = data[i + 10];    v = data[i + 11];     rr = data[i + 12];    cc = data[i + 13];    x = data[i + 14];
                     z = data[i + 15];
@@ -533,7 +533,7 @@ namespace ethdataaktar {
                           break;
                       }
 
-                      sayisa = "000," + sira.ToString( sayi ) + "," + terminalid.ToString( "0" ) + ",20" + g.ToString( "00" ) + "/" + a.ToString( "00" ) + "/" + y.ToString( "00" ) + "," + s.ToString( "00" ) + ":" + ss.ToString( "00" ) + ":00";
+                      sayisa = "000," + sira.ToString( sayi ) + "," + terminalid.ToString( "0" ) + ",20" + y.ToString( "00" ) + "/" + a.ToString( "00" ) + "/" + g.ToString( "00" ) + "," + s.ToString( "00" ) + ":" + ss.ToString( "00" ) + ":00";
 
                       listBox1.Items.Add( sayisa );
                       sw1.WriteLine( sayisa );
