@@ -93,17 +93,14 @@ namespace ethdataaktar {
     private void Form1_Load( object sender, EventArgs e ) {
       tpse = "0";
       directorym = Directory.GetCurrentDirectory();
-      string jj = directorym.Substring( directorym.Length - 1, 1 );
-
-      if( jj != "\\" ) {
+      if( directorym.Substring( directorym.Length - 1, 1 ) != "\\" ) {
         directorym += "\\";
       }
       // A leftover recovery file means an interrupted transfer, so this is logged and exit is
       // requested.
       if( File.Exists( directorym + "gecici.txt" ) ) {
         StreamWriter lof = File.AppendText( directorym + "hata.txt" );
-        string satir = "Transfger işlemi yarıda kesilmiş geçici.txt dosyasını kontrol ediniz...";
-        lof.WriteLine( satir );
+        lof.WriteLine( "Transfger işlemi yarıda kesilmiş geçici.txt dosyasını kontrol ediniz..." );
         lof.Close();
         Application.Exit();
         return;
@@ -116,8 +113,7 @@ namespace ethdataaktar {
       datasay = 0;
       aynit = 0;
       // This replaces the initial buffer; the bounds check in the tick uses this length.
-      string hh = new string( ' ', 65540 );
-      data = Encoding.ASCII.GetBytes( hh );
+      data = Encoding.ASCII.GetBytes( new string( ' ', 65540 ) );
       datau = 0;
       nbag = -1;
 
@@ -186,11 +182,9 @@ namespace ethdataaktar {
       }
       else {
         StreamWriter log = File.AppendText( directorym + "hata.txt" );
-        string dosya = "pt601tr.ini dosyası bulunamadı";
-
-        log.WriteLine( dosya );
+        log.WriteLine( "pt601tr.ini dosyası bulunamadı" );
         log.Close();
-        object nesne = File.Create( directorym + "pt601tr.ini" );
+        File.Create( directorym + "pt601tr.ini" );
         Application.Exit();
       }
     }
@@ -203,7 +197,6 @@ namespace ethdataaktar {
       if( dd == 1 ) {
         try {
           NetworkStream stream = tcpClient[nbag].GetStream();
-          sendBytes = null;
           sendBytes = ethtx9;
           stream.Write( sendBytes, 0, sendBytes.Length );
           space = new string( ' ', tcpClient[nbag].ReceiveBufferSize );
@@ -225,7 +218,6 @@ namespace ethdataaktar {
       if( dd == 2 ) {
         try {
           NetworkStream stream = tcpClient[nbag].GetStream();
-          sendBytes = null;
           sendBytes = ethtx36;
           stream.Write( sendBytes, 0, sendBytes.Length );
           space = new string( ' ', tcpClient[nbag].ReceiveBufferSize );
@@ -237,7 +229,6 @@ namespace ethdataaktar {
       if( dd == 3 ) {
         try {
           NetworkStream stream = tcpClient[nbag].GetStream();
-          sendBytes = null;
           sendBytes = ethtx128;
           stream.Write( sendBytes, 0, sendBytes.Length );
           space = new string( ' ', tcpClient[nbag].ReceiveBufferSize );
@@ -249,7 +240,6 @@ namespace ethdataaktar {
       if( dd == 4 ) {
         try {
           NetworkStream stream = tcpClient[nbag].GetStream();
-          sendBytes = null;
           sendBytes = ethtx9;
           stream.Write( sendBytes, 0, sendBytes.Length );
           space = new string( ' ', tcpClient[nbag].ReceiveBufferSize );
@@ -262,7 +252,6 @@ namespace ethdataaktar {
       if( dd == 5 ) {
         try {
           NetworkStream stream = tcpClient[nbag].GetStream();
-          sendBytes = null;
           sendBytes = ethtx9;
           stream.Write( sendBytes, 0, sendBytes.Length );
           space = new string( ' ', tcpClient[nbag].ReceiveBufferSize );
@@ -283,8 +272,7 @@ namespace ethdataaktar {
       progressBar1.Value = progressBar1.Value + 1;
 
       if( aynit != 1 ) {
-        string hh = new string( ' ', 65540 );
-        data = Encoding.ASCII.GetBytes( hh );
+        data = Encoding.ASCII.GetBytes( new string( ' ', 65540 ) );
         datau = 0;
 
         datasayisi = 0;
@@ -308,9 +296,7 @@ namespace ethdataaktar {
 
 
 
-        object tst = dataGridView1[0, nbag].Value;
-
-        tpsonl = Convert.ToString( tst );
+        tpsonl = Convert.ToString( dataGridView1[0, nbag].Value );
         if( tpsonl == "" ) {
           timer1.Enabled = true;
           return;
@@ -445,7 +431,7 @@ namespace ethdataaktar {
                 i++;
               }
 
-              if( chksum != ( byte )chksum1 ) {
+              if( chksum != chksum1 ) {
                 hatali = true;
               }
               else {
@@ -473,7 +459,7 @@ namespace ethdataaktar {
                       // Bytes 6–10 form a 40-bit big-endian sequence number; the long literals
                       // keep the products from overflowing int. For example, bytes 0,0,0,1,2 give
                       // 258.
-                      sira = Convert.ToInt64( t * 4294967296 + b * 16777216L + n * 65536 + m * 256 + k );
+                      sira = t * 4294967296 + b * 16777216L + n * 65536 + m * 256 + k;
 
                       // The hidden box, "10" by default, keeps only the last N digits and
                       // zero-pads to N. For example, 258 becomes "0000000258". Any other text
@@ -547,7 +533,7 @@ namespace ethdataaktar {
 
                   int sayac = 0;
                   while( dnm.Peek() >= 0 ) {
-                    string kayit = dnm.ReadLine();
+                    dnm.ReadLine();
                     sayac++;
                   }
                   dnm.Close();
@@ -583,7 +569,7 @@ namespace ethdataaktar {
                       if( File.Exists( dosya1 ) ) {
                         StreamReader st = new StreamReader( dosya1 );
                         while( st.Peek() >= 0 ) {
-                          string kb = st.ReadLine();
+                          st.ReadLine();
                           satir1 = satir1 + 1;
                         }
                         st.Close();
@@ -601,9 +587,7 @@ namespace ethdataaktar {
 
                         iii++;
                         string kayit = ta.ReadLine();
-                        string yeni = kayit;
-
-                        tw.WriteLine( yeni );
+                        tw.WriteLine( kayit );
                       }
 
                       tw.Close();
@@ -619,17 +603,15 @@ namespace ethdataaktar {
 
                       StreamReader sty = new StreamReader( directorym + ( "gecici.txt" ) );
 
-                      string kbd = sty.ReadLine();
-                      tzm = Convert.ToString( kbd );
+                      tzm = sty.ReadLine();
 
                       string tzm1, tzm2;
                       // Every line ends in "YYYY/MM/DD,HH:MM:00", so the month and year are
                       // taken from the end and the backup file is named "MM-YYYY".
                       tzm1 = tzm.Substring( tzm.Length - 14, 2 );
                       tzm2 = tzm.Substring( tzm.Length - 19, 4 );
-                      tzm = tzm1 + "-" + tzm2;
+                      num = tzm1 + "-" + tzm2;
                       sty.Close();
-                      num = tzm;
 
 
 
@@ -640,7 +622,7 @@ namespace ethdataaktar {
 
                         StreamReader st = new StreamReader( dosya2 );
                         while( st.Peek() >= 0 ) {
-                          string kd = st.ReadLine();
+                          st.ReadLine();
                           sayis++;
                         }
                         st.Close();
@@ -662,20 +644,15 @@ namespace ethdataaktar {
                         string bir;
 
                         bir = sm.ReadLine();
-                        tzm = Convert.ToString( bir );
 
-                        tzm1 = tzm.Substring( tzm.Length - 14, 2 );
-                        tzm2 = tzm.Substring( tzm.Length - 19, 4 );
-                        tzm = tzm1 + "-" + tzm2;
-                        num = tzm;
+                        tzm1 = bir.Substring( bir.Length - 14, 2 );
+                        tzm2 = bir.Substring( bir.Length - 19, 4 );
+                        num = tzm1 + "-" + tzm2;
 
                         if( num == kb1 ) {
                           sira = sayis + 1;
                           sayis++;
-                          string iki;
-                          iki = bir;
-
-                          sw.WriteLine( iki );
+                          sw.WriteLine( bir );
                           sw.Close();
                         }
                         else {
